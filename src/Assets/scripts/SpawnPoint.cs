@@ -1,0 +1,74 @@
+using System.Collections;
+using System.Collections.Generic;
+using UnityEngine;
+
+/// <summary>
+/// World point where things spawn. Can have parameters
+/// </summary>
+public class SpawnPoint : MonoBehaviour
+{
+    public float restartAfter = 0f;    
+
+    IEnumerator Spawn()
+    {
+        GameObject gameObject = GameObject.FindGameObjectWithTag("GameController");
+        if (gameObject!=null)
+        {
+            TogglePlayMode tpm =  gameObject.GetComponent<TogglePlayMode>();
+            if (tpm!=null)
+            {
+                tpm.WillSpawn(spawning.Count);
+            }
+        }
+
+        // Reset
+        bool[] spawned = new bool[spawning.Count];
+        int count = 0;
+        float startTime = Time.time;
+        while (count < spawning.Count) 
+        {
+            float timeSinceStart = Time.time-startTime;
+            for (int i=0; i < spawning.Count; i++) 
+            {
+                if (!spawned[i]) 
+                {
+                    if (spawning[i].time < timeSinceStart)
+                    {
+                        spawned[i] = true;
+                        count++;
+                        var g = Instantiate(spawning[i].prefab, transform.position, Quaternion.identity, 
+                            altParent != null ? altParent : GameObject.FindGameObjectWithTag("CharactersLayer").transform);
+                    }
+                }                
+            }
+
+            yield return null;
+        }
+
+        if (restartAfter>0)
+        {
+            yield return new WaitForSeconds(restartAfter);
+            StartCoroutine("Spawn");
+        }
+    }
+
+    void OnStartPlay()
+    {
+        StartCoroutine("Spawn");
+    }
+
+    void OnStopPlay()
+    {
+        StopCoroutine("Spawn");
+    }
+    
+    public List<SpawnThing> spawning;
+    public Transform altParent;
+}
+
+[System.Serializable]
+public struct SpawnThing
+{
+    public float time;
+    public GameObject prefab;
+}
