@@ -73,7 +73,7 @@ static class Program
                 riding[c] = !body.simulated;
             }
             if (mode != null && mode.finished != finished)
-                Console.WriteLine($"goal: {mode.finished}/{mode.tofinish}, {Buttons()}");
+                Console.WriteLine($"character leaves the goal pipe, goal: {mode.finished}/{mode.tofinish}, {Buttons()}");
         }
     }
 
