@@ -351,6 +351,7 @@ public static class Engine
         {
             objects.Clear();
             routines.Clear();
+            awoken.Clear();
             SceneManagement.SceneManager.Load();
         }
         frames++;
