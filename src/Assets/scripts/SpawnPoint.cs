@@ -36,7 +36,7 @@ public class SpawnPoint : MonoBehaviour
                     {
                         spawned[i] = true;
                         count++;
-                        var g = Instantiate(spawning[i].prefab, transform.position, Quaternion.identity, 
+                        Instantiate(spawning[i].prefab, transform.position, Quaternion.identity, 
                             altParent != null ? altParent : GameObject.FindGameObjectWithTag("CharactersLayer").transform);
                     }
                 }                
