@@ -7,10 +7,10 @@ public class EndPoint : MonoBehaviour
 {
     public void OnEndPoint(Character character)
     {
-        GameObject gameObject = GameObject.FindGameObjectWithTag("GameController");
-        if (gameObject!=null)
+        GameObject gameController = GameObject.FindGameObjectWithTag("GameController");
+        if (gameController!=null)
         {
-            TogglePlayMode tpm =  gameObject.GetComponent<TogglePlayMode>();
+            TogglePlayMode tpm =  gameController.GetComponent<TogglePlayMode>();
             if (tpm!=null)
             {
                 tpm.OneFinishedSuccess();

@@ -11,10 +11,10 @@ public class SpawnPoint : MonoBehaviour
 
     IEnumerator Spawn()
     {
-        GameObject gameObject = GameObject.FindGameObjectWithTag("GameController");
-        if (gameObject!=null)
+        GameObject gameController = GameObject.FindGameObjectWithTag("GameController");
+        if (gameController!=null)
         {
-            TogglePlayMode tpm =  gameObject.GetComponent<TogglePlayMode>();
+            TogglePlayMode tpm =  gameController.GetComponent<TogglePlayMode>();
             if (tpm!=null)
             {
                 tpm.WillSpawn(spawning.Count);
